@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace util
+{
+    /// <summary>
+    /// Declares no members, so it carries no state or behaviour.
+    /// </summary>
+    public class ImageLoader
+    {
+
+    }
+
+}
