@@ -55,16 +55,11 @@ namespace Util {
 				T dataElement = data [i];
 				if (dataElement != null && dataElement.Equals (element)) {
 					data.RemoveAt (i);
-					// Rotating by head after RemoveAt puts the remaining items back in
-					// oldest-first order so head can restart at the end of the list.
-					var buffer_leftRotation = head; // buffer head is the number of items we want to rotate
+					// Rotating left by the oldest item's index after RemoveAt puts the remaining
+					// items back in oldest-first order, so head restarts at 0 and add appends.
+					var buffer_leftRotation = i < head ? head - 1 : head; // the oldest item moved down one if the gap was before it
 					rotateListLeft (buffer_leftRotation, data.Count);
-					head = data.Count; // now we added a gap in the middle of the array: reduce the buffer size 
-					// Can only trigger when Count still equals maxSize, which RemoveAt rules out,
-					// so head normally ends up at Count.
-					if (head >= maxSize) { // if we removed an element in the middle, but head was already reset to array start...then we are save
-						head = 0;
-					}
+					head = 0; // now we closed the gap in the middle of the array: the buffer is no longer full
 					return true;
 				}
 			}
@@ -127,8 +122,8 @@ namespace Util {
 		}
 
 		/// <summary>
-		/// Rotates the first endIndex items right by numItemsLeft positions, copying through
-		/// tempData; endIndex of 0 would divide by zero.
+		/// Rotates the first endIndex items left by numItemsLeft positions, copying through
+		/// tempData.
 		/// </summary>
 		protected void rotateListLeft(int numItemsLeft, int endIndex) {
 			if (tempData == null) {
@@ -140,9 +135,7 @@ namespace Util {
 			}
 
 			for (int i = 0; i < endIndex; i++) { // if we don't remove the element, but only change the buffer pointer the list size stays the same, only order of elements changes
-				// Adding endIndex keeps the modulo operand non-negative while numItemsLeft is at
-				// most endIndex.
-				int sourceIndex = (i - numItemsLeft + endIndex) % endIndex;
+				int sourceIndex = (i + numItemsLeft) % endIndex;
 				data [i] = tempData[sourceIndex];
 			}
 		}

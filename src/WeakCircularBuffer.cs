@@ -84,10 +84,10 @@ namespace Util {
 			numRemovedItems = setDeadItemsToNull();
 			if (numRemovedItems > 0) {
 				var buffer_leftRotation = head; // buffer head is the number of items we want to rotate
+				rotateListLeft (buffer_leftRotation, currentSize);
 				int newIndex = compactList(currentSize);
 				currentSize = currentSize - newIndex; // if we removed elements we move these null items to the end of the list and reduce the buffer size 
-				rotateListLeft (buffer_leftRotation, currentSize);
-				// head itself is not recomputed here after the size shrinks.
+				head = currentSize;
 				if (head >= maxSize) { // if we removed an element in the middle, but head was already reset to array start...then we are save
 					head = 0;
 				}
@@ -143,8 +143,8 @@ namespace Util {
 			if (index >= currentSize) // buffer wasn't filled completely yet: no element on this index
 				return default(T);
 
-			// Index 0 maps to the oldest element when the buffer has wrapped.
-			int itemIndex = index + head; // head stores the next index where a new touch is added (thus pointing to the last one to be overridden)
+			// Index 0 maps to the oldest element, currentSize slots before head.
+			int itemIndex = index + head - currentSize + maxSize; // head stores the next index where a new touch is added (thus pointing to the last one to be overridden)
 			if (itemIndex >= maxSize) { // ..which is the same as the first buffer item (if running in cycles)
 				itemIndex -= maxSize; // so we don't have to save the next index, but can directly point to the wanted item
 			}
