@@ -51,8 +51,8 @@ namespace Util
         void Awake()
         {
             // Hashed once so the per-frame GetFloat calls skip string lookups.
-            ANIMATOR_LEFT_FOOT_STICKY_PARAM = Animator.StringToHash("leftFootSticky");
-            ANIMATOR_RIGHT_FOOT_STICKY_PARAM = Animator.StringToHash("rightFootSticky");
+            ANIMATOR_LEFT_FOOT_STICKY_PARAM = Animator.StringToHash(m_LeftFootOnGroundAnimatorParamName);
+            ANIMATOR_RIGHT_FOOT_STICKY_PARAM = Animator.StringToHash(m_RightFootOnGroundAnimatorParamName);
 
             //Create child targets and set IK targets to this targets
             m_LeftLegIKPositionTarget = CreateNewTargetTransform("LeftLimbTarget");
