@@ -17,7 +17,7 @@ namespace Util.Example {
 		/// <summary>
 		/// A redirector as the library's user writes one: it hands its events to the receiver.
 		/// </summary>
-		class ButtonRedirector : EventRedirectorBase {
+		internal class ButtonRedirector : EventRedirectorBase {
 			public void Click() {
 				FillAdditionalInputParams();
 				m_eventReceiver.OnClick(this, m_AdditionalInputParams);
@@ -29,7 +29,7 @@ namespace Util.Example {
 			}
 		}
 
-		static GameObject Create(string name, Transform parent = null, Vector3 position = default(Vector3)) {
+		internal static GameObject Create(string name, Transform parent = null, Vector3 position = default(Vector3)) {
 			var gameObject = new GameObject(name);
 			gameObject.transform.parent = parent;
 			gameObject.transform.position = position;

@@ -4,6 +4,7 @@ using System.IO;
 using RootMotion.FinalIK;
 using UnityEngine;
 using Util.util;
+using static Util.Example.Program;
 using Xunit;
 
 namespace Util.Tests {
@@ -17,27 +18,8 @@ namespace Util.Tests {
 		class SceneSettings : MonoBehaviourSingleton<SceneSettings> { }
 		class CreatedSettings : MonoBehaviourSingleton<CreatedSettings> { }
 
-		class ButtonRedirector : EventRedirectorBase {
-			public void Click() {
-				FillAdditionalInputParams();
-				m_eventReceiver.OnClick(this, m_AdditionalInputParams);
-			}
-
-			public void Drag(Vector2 delta) {
-				FillAdditionalInputParams();
-				m_eventReceiver.OnDrag(this, delta, m_AdditionalInputParams);
-			}
-		}
-
 		public SceneTests() {
 			EngineLoop.NewScene();
-		}
-
-		static GameObject Create(string name, Transform parent = null, Vector3 position = default(Vector3)) {
-			var gameObject = new GameObject(name);
-			gameObject.transform.parent = parent;
-			gameObject.transform.position = position;
-			return gameObject;
 		}
 
 		static void Frames(int count, float deltaTime = 0.1f) {
