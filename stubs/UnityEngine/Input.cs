@@ -50,8 +50,9 @@ namespace UnityEngine {
 
 		internal static void Clear() {
 			mousePosition = Vector3.zero;
-			Array.Clear(s_Held);
-			NextFrame();
+			foreach (bool[] buttons in new[] { s_Held, s_HeldLastFrame, s_Down, s_Up }) {
+				Array.Clear(buttons);
+			}
 		}
 	}
 
