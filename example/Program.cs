@@ -36,6 +36,24 @@ namespace Util.Example {
 			return gameObject;
 		}
 
+		/// <summary>
+		/// A rig whose leg fix sits three levels below the root, with the animator and grounder on
+		/// the root and a limb IK ending in each foot.
+		/// </summary>
+		internal static FixSlidingLegsWithIK CreateLegRig(GameObject root, out LimbIK leftLimb, out LimbIK rightLimb) {
+			root.AddComponent<Animator>();
+			root.AddComponent<GrounderIK>();
+			var legs = Create("Legs", Create("Pelvis", Create("Hips", root.transform).transform).transform);
+			leftLimb = Create("LeftLeg", root.transform).AddComponent<LimbIK>();
+			rightLimb = Create("RightLeg", root.transform).AddComponent<LimbIK>();
+			leftLimb.solver.bone3.transform = Create("LeftFoot", root.transform, new Vector3(-0.2f, 0f, 0f)).transform;
+			rightLimb.solver.bone3.transform = Create("RightFoot", root.transform, new Vector3(0.2f, 0f, 0f)).transform;
+			var legFix = legs.AddComponent<FixSlidingLegsWithIK>();
+			EngineLoop.SetSerializedField(legFix, "m_LeftLimbIK", leftLimb);
+			EngineLoop.SetSerializedField(legFix, "m_RightLimbIK", rightLimb);
+			return legFix;
+		}
+
 		static void Frames(float seconds) {
 			for (float t = 0f; t < seconds - 0.001f; t += FRAME) {
 				EngineLoop.Frame(FRAME);
@@ -60,19 +78,11 @@ namespace Util.Example {
 
 			// FixSlidingLegsWithIK: three ancestors above it, the animator and grounder on the root.
 			var root = Create("Rig");
-			var animator = root.AddComponent<Animator>();
-			var grounder = root.AddComponent<GrounderIK>();
-			var legs = Create("Legs", Create("Pelvis", Create("Hips", root.transform).transform).transform);
-			var leftFoot = Create("LeftFoot", root.transform, new Vector3(-0.2f, 0f, 0f));
-			var rightFoot = Create("RightFoot", root.transform, new Vector3(0.2f, 0f, 0f));
-			var leftLimb = Create("LeftLeg", root.transform).AddComponent<LimbIK>();
-			var rightLimb = Create("RightLeg", root.transform).AddComponent<LimbIK>();
-			leftLimb.solver.bone3.transform = leftFoot.transform;
-			rightLimb.solver.bone3.transform = rightFoot.transform;
-			var legFix = legs.AddComponent<FixSlidingLegsWithIK>();
-			EngineLoop.SetSerializedField(legFix, "m_LeftLimbIK", leftLimb);
-			EngineLoop.SetSerializedField(legFix, "m_RightLimbIK", rightLimb);
-			animator.SetFloat("leftFootSticky", 1f);
+			CreateLegRig(root, out LimbIK leftLimb, out LimbIK rightLimb);
+			var grounder = root.GetComponent<GrounderIK>();
+			Transform leftFoot = leftLimb.solver.bone3.transform;
+			Transform rightFoot = rightLimb.solver.bone3.transform;
+			root.GetComponent<Animator>().SetFloat("leftFootSticky", 1f);
 
 			// LookAtUsingFinalIK: a head that looks at a target for one second.
 			var headObject = Create("Head", character.transform, new Vector3(0f, 1.7f, 0f));
@@ -118,12 +128,12 @@ namespace Util.Example {
 			Frames(0.5f);
 			float lookAtWeightIn = lookAtIK.solver.IKPositionWeight;
 			Vector3 lockedTarget = leftLimb.solver.target.position;
-			leftFoot.transform.position = new Vector3(-0.2f, 0f, 0.5f);
-			rightFoot.transform.position = new Vector3(0.2f, 0f, 0.5f);
+			leftFoot.position = new Vector3(-0.2f, 0f, 0.5f);
+			rightFoot.position = new Vector3(0.2f, 0f, 0.5f);
 			Frames(1.5f);
 
 			Console.WriteLine("ScaleBones: spine " + spine.transform.localScale + ", unlisted arm " + arm.transform.localScale);
-			Console.WriteLine("FixSlidingLegsWithIK: sticky left foot target stays at " + leftLimb.solver.target.position + " (locked at " + lockedTarget + ", foot at " + leftFoot.transform.position + "), free right foot target " + rightLimb.solver.target.position + ", grounder weights " + grounder.weightLeft + "/" + grounder.weightRight);
+			Console.WriteLine("FixSlidingLegsWithIK: sticky left foot target stays at " + leftLimb.solver.target.position + " (locked at " + lockedTarget + ", foot at " + leftFoot.position + "), free right foot target " + rightLimb.solver.target.position + ", grounder weights " + grounder.weightLeft + "/" + grounder.weightRight);
 			Console.WriteLine("LookAtUsingFinalIK: weight " + lookAtWeightIn.ToString("F2") + " after 0.5 s, " + lookAtIK.solver.IKPositionWeight.ToString("F2") + " after 2 s; smoothed target at " + lookAtIK.solver.target.position);
 
 			var ordered = new List<string>();

@@ -175,27 +175,20 @@ namespace Util.Tests {
 		[Fact]
 		public void StickyFootStaysOnSavedPoseAndFollowsTheBoneBelowThreshold() {
 			var root = Create("Rig");
-			var animator = root.AddComponent<Animator>();
-			var grounder = root.AddComponent<GrounderIK>();
-			var legs = Create("Legs", Create("Pelvis", Create("Hips", root.transform).transform).transform);
-			var leftFoot = Create("LeftFoot", root.transform, new Vector3(-0.2f, 0f, 0f));
-			var rightFoot = Create("RightFoot", root.transform, new Vector3(0.2f, 0f, 0f));
-			var leftLimb = Create("LeftLeg", root.transform).AddComponent<LimbIK>();
-			var rightLimb = Create("RightLeg", root.transform).AddComponent<LimbIK>();
-			leftLimb.solver.bone3.transform = leftFoot.transform;
-			rightLimb.solver.bone3.transform = rightFoot.transform;
-			var legFix = legs.AddComponent<FixSlidingLegsWithIK>();
-			EngineLoop.SetSerializedField(legFix, "m_LeftLimbIK", leftLimb);
-			EngineLoop.SetSerializedField(legFix, "m_RightLimbIK", rightLimb);
+			var legFix = CreateLegRig(root, out LimbIK leftLimb, out LimbIK rightLimb);
+			var animator = root.GetComponent<Animator>();
+			var grounder = root.GetComponent<GrounderIK>();
+			Transform leftFoot = leftLimb.solver.bone3.transform;
+			Transform rightFoot = rightLimb.solver.bone3.transform;
 			EngineLoop.SetSerializedField(legFix, "m_LeftFootOnGroundAnimatorParamName", "leftPlanted");
 			EngineLoop.SetSerializedField(legFix, "m_RightFootOnGroundAnimatorParamName", "rightPlanted");
 			animator.SetFloat("leftPlanted", 1f);
 			animator.SetFloat("rightPlanted", 0.3f);
 
 			EngineLoop.Frame(0.1f);
-			leftFoot.transform.position = new Vector3(-0.2f, 0f, 0.5f);
-			leftFoot.transform.rotation = new Quaternion(0f, 0.7071068f, 0f, 0.7071068f);
-			rightFoot.transform.position = new Vector3(0.2f, 0f, 0.5f);
+			leftFoot.position = new Vector3(-0.2f, 0f, 0.5f);
+			leftFoot.rotation = new Quaternion(0f, 0.7071068f, 0f, 0.7071068f);
+			rightFoot.position = new Vector3(0.2f, 0f, 0.5f);
 			EngineLoop.Frame(0.1f);
 
 			AssertNear(new Vector3(-0.2f, 0f, 0f), leftLimb.solver.target.position);
