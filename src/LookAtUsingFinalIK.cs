@@ -88,9 +88,11 @@ namespace Util
                 return;
             }
 
-            // Same target: smoothing time and velocity are left unchanged.
+            // Same target: smoothing time and velocity are left unchanged, but a look-at that
+            // timed out is enabled again.
             if (m_NextPositionTarget == target)
             {
+                m_EnableLookAt = true;
                 return;
             }
 

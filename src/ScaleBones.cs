@@ -142,6 +142,7 @@ namespace Util {
 						m_IsEnlargingScale = false;
 					
 					m_TargetScale = value;
+					m_LastScale = m_CurrentScale; // continue from the present scale
 					m_TFactor = 0f; // restart transition
 				}
 			}
@@ -149,8 +150,7 @@ namespace Util {
 			public void SmoothTransitionToTargetScaleStep() {
 				// A zero duration gives infinity and jumps straight to the target.
 				m_TFactor += Time.deltaTime / m_TransitionDurationSeconds;
-				// Last scale is only updated on completion, so retargeting mid-transition lerps
-				// again from the previous endpoint, not from the current scale.
+				// Retargeting sets last scale to the current scale, so a transition never jumps.
 				if (m_TFactor > 1) {
 					m_TFactor = 1;
 					m_LastScale = m_TargetScale;

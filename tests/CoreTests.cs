@@ -59,7 +59,7 @@ namespace Util.Tests {
 		}
 
 		[Fact]
-		public void StateMachineTakesGlobalTransitionFirstAndExitsBeforeEntering() {
+		public void StateMachineTakesGlobalTransitionFirstAndExitsBeforeEnteringEvenTheNullStartState() {
 			var log = new List<string>();
 			var idle = new RecordingState(log, Phase.Idle) { globalTransition = Phase.Run, localTransition = Phase.Walk };
 			var machine = new StateMachine<Phase, List<string>>();
@@ -70,6 +70,13 @@ namespace Util.Tests {
 			machine.RunStateFrameUpdate();
 
 			Assert.Equal(new[] { "exit Idle to Run", "enter Run from Idle", "update Run" }, log);
+
+			var optionalStart = new StateMachine<Phase, List<string>>();
+			optionalStart.Init(Phase.Walk, null, new RecordingState(log, Phase.Walk) { localTransition = Phase.Idle });
+			optionalStart.PerformStateTransitions();
+			optionalStart.RunStateFrameUpdate();
+			Assert.Equal("exit Walk to Idle", log[3]);
+			Assert.Equal("", optionalStart.CurrentStateString);
 		}
 
 		[Fact]

@@ -144,7 +144,7 @@ namespace Util.Tests {
 		}
 
 		[Fact]
-		public void ScaleBonesGrowsByUserScaleInfluenceAndCompensatesUnlistedChild() {
+		public void ScaleBonesGrowsByUserScaleInfluenceFromThePresentScaleAndCompensatesUnlistedChild() {
 			var character = Create("Character");
 			var spine = Create("Spine", character.transform);
 			var arm = Create("Arm", spine.transform);
@@ -170,6 +170,12 @@ namespace Util.Tests {
 			AssertNear(new Vector3(1.5f, 2f, 1f), spine.transform.localScale);
 			AssertNear(new Vector3(1f / 1.5f, 0.5f, 1f), arm.transform.localScale);
 			AssertNear(Vector3.one, neck.transform.localScale);
+
+			scaleBones.UserScale = Vector3.one;
+			Frames(2, 0.25f);
+			scaleBones.UserScale = new Vector3(2f, 2f, 2f);
+			Frames(2, 0.25f);
+			AssertNear(new Vector3(1.453125f, 1.625f, 1f), spine.transform.localScale);
 		}
 
 		[Fact]
@@ -206,7 +212,7 @@ namespace Util.Tests {
 		}
 
 		[Fact]
-		public void LookAtWeightFadesInThenOutWhenTimeIsUpOrEnded() {
+		public void LookAtWeightFadesInThenOutWhenTimeIsUpOrEndedAndInAgainOnRestart() {
 			var head = Create("Head", Create("Body").transform, new Vector3(0f, 1.7f, 0f));
 			var lookAtIK = head.AddComponent<LookAtIK>();
 			lookAtIK.solver.head.transform = head.transform;
@@ -224,6 +230,9 @@ namespace Util.Tests {
 			Frames(10);
 			Assert.Equal(0f, lookAtIK.solver.IKPositionWeight);
 			Assert.InRange((lookAtIK.solver.target.position - target.transform.position).magnitude, 0f, 0.01f);
+			lookAt.StartLookAt(target.transform);
+			Frames(6);
+			Assert.Equal(1f, lookAtIK.solver.IKPositionWeight);
 
 			lookAt.StartLookAt(Create("Other", null, new Vector3(-3f, 1.7f, 3f)).transform);
 			Frames(6);

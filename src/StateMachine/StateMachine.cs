@@ -76,7 +76,9 @@ namespace Util.StateMachine {
 				// Exit runs before enter, and the new state receives the previous value before
 				// m_StateIndex changes.
 				currentState.ExitStateTo (transitionStateIndex);
-				nextState.EnterStateFrom (m_StateIndex);
+				if (nextState != null) { // the optional null start state has nothing to enter
+					nextState.EnterStateFrom (m_StateIndex);
+				}
 				m_StateIndex = transitionStateIndex;
 			}
 		}
