@@ -57,8 +57,7 @@ namespace Util {
 					data.RemoveAt (i);
 					// Rotating left by the oldest item's index after RemoveAt puts the remaining
 					// items back in oldest-first order, so head restarts at 0 and add appends.
-					var buffer_leftRotation = i < head ? head - 1 : head; // the oldest item moved down one if the gap was before it
-					rotateListLeft (buffer_leftRotation, data.Count);
+					rotateListLeft (i < head ? head - 1 : head, data.Count); // the oldest item moved down one if the gap was before it
 					head = 0; // now we closed the gap in the middle of the array: the buffer is no longer full
 					return true;
 				}

@@ -59,10 +59,9 @@ namespace Util {
 				if (dataElement != null && dataElement.Equals (element)) {
 					// Cleared slot is squeezed out by compactList after the rotation.
 					data [i] = null; // fill up the free buffer item during "deletion"...
-					var buffer_leftRotation = head; // buffer head is the number of items we want to rotate
 					// Rotating left by head puts the oldest item first; compaction then drops null
 					// and dead entries, so head restarts at the new size.
-					rotateListLeft (buffer_leftRotation, currentSize);
+					rotateListLeft (head, currentSize); // buffer head is the number of items we want to rotate
 					// compactList also drops any other collected entries, so the size may shrink
 					// by more than one.
 					currentSize -= compactList (currentSize);
@@ -80,13 +79,10 @@ namespace Util {
 		 * removes single null references and compacts array for the methods above
 		 */
 		public int removeDeadItems() {
-			int numRemovedItems = 0;
-			numRemovedItems = setDeadItemsToNull();
+			int numRemovedItems = setDeadItemsToNull();
 			if (numRemovedItems > 0) {
-				var buffer_leftRotation = head; // buffer head is the number of items we want to rotate
-				rotateListLeft (buffer_leftRotation, currentSize);
-				int newIndex = compactList(currentSize);
-				currentSize = currentSize - newIndex; // if we removed elements we move these null items to the end of the list and reduce the buffer size 
+				rotateListLeft (head, currentSize); // buffer head is the number of items we want to rotate
+				currentSize -= compactList(currentSize); // if we removed elements we move these null items to the end of the list and reduce the buffer size 
 				head = currentSize;
 				if (head >= maxSize) { // if we removed an element in the middle, but head was already reset to array start...then we are save
 					head = 0;
