@@ -64,8 +64,7 @@ namespace Util {
 
 		/// return value: elapsed (false: still time left)
 		public bool Step() {
-			float deltaTime = Time.deltaTime;
-			return Step(deltaTime);
+			return Step(Time.deltaTime);
 		}
 		public bool Step(float elapsedTime) {
 			// A timer stopped at exactly zero (auto-reset off) stays inert until reset; overshoot

@@ -34,12 +34,10 @@ namespace Util
 
         public RaycastHit[] getRaycasterHits()
         {
-            RaycastHit[] hits;
             // Needs a camera tagged MainCamera. RaycastAll returns every collider on the ray in no
             // set order, so covered objects count too.
             Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
-            hits = Physics.RaycastAll(ray);
-            return hits;
+            return Physics.RaycastAll(ray);
         }
 
     }
